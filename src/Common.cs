@@ -56,9 +56,9 @@ SELECT [name] FROM @dbs ORDER BY [name]
                 {
                     using (SqlDataReader reader = cmd.ExecuteReader())
                     {
+                        combo.Items.Clear();
                         while (reader.Read())
                         {
-                            // Appends to the existing items and never clears the list first.
                             combo.Items.Add(
                                 reader.GetString(0)
                                 );
