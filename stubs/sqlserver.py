@@ -15,10 +15,10 @@ def done(count):
 
 def answer(batch):
     sql = batch[struct.unpack('<I', batch[:4])[0]:].decode('utf-16-le')
-    marker = re.search(r"\[name\]=''([^']*)''", sql)
     if 'sys.master_files' in sql:
         rows = [catalogue['master']] if 'master' in catalogue else []
     else:
+        marker = re.search(r"\[name\]=''([^']*)''", sql)
         rows = sorted((name for name, tables in catalogue['databases'].items()
                        if marker and marker.group(1) in tables), key=str.lower)
     reply = b'\x81\x01\x00' + bytes(6) + b'\xe7\x40\x1f\x09\x04\xd0\x00\x34' + text('name')
