@@ -10,12 +10,12 @@ namespace Garrotro.ProjectMate.Setup
         #region Sql
 
         /// <summary>
-        /// Checks every database on the server with dynamic SQL, so QUOTENAME keeps names with
+        /// Checks every online database the login can access, with dynamic SQL, so QUOTENAME keeps names with
         /// spaces or brackets valid. Only databases holding a table with exactly this marker name
         /// are returned, sorted by name.
         /// </summary>
         private const string DatabaseListSql =
-@"DECLARE databaseCursor CURSOR LOCAL FORWARD_ONLY READ_ONLY FOR SELECT [name] FROM sys.databases
+@"DECLARE databaseCursor CURSOR LOCAL FORWARD_ONLY READ_ONLY FOR SELECT [name] FROM sys.databases WHERE state_desc = 'ONLINE' AND HAS_DBACCESS([name]) = 1
 DECLARE @dbname sysname
 OPEN databaseCursor
 DECLARE @dbs TABLE ([name] sysname not null)

@@ -6,7 +6,6 @@ using Xunit;
 
 namespace Garrotro.ProjectMate.Setup.Tests
 {
-    // Each test starts the SQL Server stand-in and stops it after.
     public class CommonTests : IDisposable
     {
         private readonly Process server;
