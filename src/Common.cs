@@ -69,8 +69,6 @@ SELECT [name] FROM @dbs ORDER BY [name]
         }
         public static string GetDataLocation(string connectionString)
         {
-            string location;
-
             // ROWS selects data files and skips the log file.
             string sql = @"select top 1 [physical_name] from sys.master_files WHERE database_id = DB_ID('master') AND type_desc = 'ROWS'";
 
@@ -82,11 +80,9 @@ SELECT [name] FROM @dbs ORDER BY [name]
                 {
                     // Keeps only the folder, so "C:\Data\master.mdf" gives "C:\Data". If no row
                     // comes back, the result is null.
-                    location = System.IO.Path.GetDirectoryName ((string) cmd.ExecuteScalar());
+                    return System.IO.Path.GetDirectoryName ((string) cmd.ExecuteScalar());
                 }
             }
-
-            return location;
         }
 
         #endregion
